@@ -256,47 +256,47 @@ public class LogicaTetrominos : MonoBehaviour
     }
 
     /// <summary>
-    /// The level changes only when the line count equals a threshold exactly, so a count that skips
-    /// a value through a multi-row clear also skips that level.
+    /// Each level covers the line counts from its threshold up to the next, so a count that skips
+    /// a threshold through a multi-row clear still reaches that level.
     /// </summary>
     void AumentarNivelDificultad()
     {
         switch(UI.Instance.Lineas)
         {
-            case 3:
+            case >= 3 and < 7:
                 UI.Instance.NivelDificultad = 1;
                 break;
-            case 7:
+            case >= 7 and < 12:
                 UI.Instance.NivelDificultad = 2;
                 break;
-            case 12:
+            case >= 12 and < 18:
                 UI.Instance.NivelDificultad = 3;
                 break;
-            case 18:
+            case >= 18 and < 25:
                 UI.Instance.NivelDificultad = 4;
                 break;
-            case 25:
+            case >= 25 and < 33:
                 UI.Instance.NivelDificultad = 5;
                 break;
-            case 33:
+            case >= 33 and < 42:
                 UI.Instance.NivelDificultad = 6;
                 break;
-            case 42:
+            case >= 42 and < 52:
                 UI.Instance.NivelDificultad = 7;
                 break;
-            case 52:
+            case >= 52 and < 63:
                 UI.Instance.NivelDificultad = 8;
                 break;
-            case 63:
+            case >= 63 and < 75:
                 UI.Instance.NivelDificultad = 9;
                 break;
-            case 75:
+            case >= 75 and < 88:
                 UI.Instance.NivelDificultad = 10;
                 break;
-            case 88:
+            case >= 88 and < 102:
                 UI.Instance.NivelDificultad = 11;
                 break;
-            case 102:
+            case >= 102:
                 UI.Instance.NivelDificultad = 12;
                 break;
 

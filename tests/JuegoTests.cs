@@ -227,6 +227,10 @@ public class JuegoTests
     public void CadaNivelQuitaCincoCentesimasALaCaida()
     {
         Iniciar();
+        // A two-row clear from 2 lines passes the threshold 3 without stopping on it.
+        UI.Instance.Lineas = 4;
+        Frame();
+        Assert.Equal(1, UI.Instance.NivelDificultad);
         int[] lineas = { 3, 7, 12, 18, 25, 33, 42, 52, 63, 75, 88, 102 };
         for (int nivel = 1; nivel <= 12; nivel++)
         {
@@ -242,10 +246,10 @@ public class JuegoTests
     {
         Iniciar();
         UI.Instance.Score = 123;
-        UI.Instance.Lineas = 4;
+        UI.Instance.Lineas = 7;
         UI.Instance.NivelDificultad = 2;
         Frame();
-        Assert.Equal(new[] { "123", "4", "2" }, new[] { Escena.ScoreT.text, Escena.LineasT.text, Escena.NivelT.text });
+        Assert.Equal(new[] { "123", "7", "2" }, new[] { Escena.ScoreT.text, Escena.LineasT.text, Escena.NivelT.text });
     }
 
     [Fact]
