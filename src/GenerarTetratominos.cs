@@ -7,7 +7,7 @@ using UnityEngine;
 public class GenerarTetratominos : MonoBehaviour
 {
     public GameObject[] tetratominos;
-    private int Random2;
+    private int IndiceSiguiente;
 
     private static GenerarTetratominos instance;
 
@@ -36,7 +36,7 @@ public class GenerarTetratominos : MonoBehaviour
 
     void Start()
     {
-        NuevoTetratomino1();
+        PrimerTetratomino();
     }
 
     
@@ -44,11 +44,11 @@ public class GenerarTetratominos : MonoBehaviour
     /// The first piece is drawn fresh, then the next index is chosen so the preview has something
     /// to show.
     /// </summary>
-    void NuevoTetratomino1()
+    void PrimerTetratomino()
     {
         int random = Random.Range(0, tetratominos.Length);
         Instantiate(tetratominos[random], transform.position, Quaternion.identity);
-        Random2 = Random.Range(0, tetratominos.Length);
+        IndiceSiguiente = Random.Range(0, tetratominos.Length);
 
     }
 
@@ -57,9 +57,8 @@ public class GenerarTetratominos : MonoBehaviour
     /// </summary>
     public void NuevoTetratomino()
     {
-        int random = Random2;
-        Instantiate(tetratominos[random], transform.position, Quaternion.identity);
-        Random2 = Random.Range(0, tetratominos.Length);
+        Instantiate(tetratominos[IndiceSiguiente], transform.position, Quaternion.identity);
+        IndiceSiguiente = Random.Range(0, tetratominos.Length);
 
     }
 
@@ -69,7 +68,7 @@ public class GenerarTetratominos : MonoBehaviour
     /// </summary>
     public string CalcularPieza()
     {
-        switch (Random2)
+        switch (IndiceSiguiente)
         {
             case 0:
                 return "T";
