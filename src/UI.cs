@@ -89,7 +89,7 @@ public class UI : MonoBehaviour
 
                     // Loads the prefab by name from a Resources folder; the asset name must match
                     // exactly.
-                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino T 1"), SpawnPiezas[0].position, Quaternion.identity).gameObject;
+                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino T 1"), SpawnPiezas[0].position, Quaternion.identity);
                     // Clearing the flag stops the preview from being rebuilt every frame until the
                     // next landing.
                     CambiarPieza = false;
@@ -105,7 +105,7 @@ public class UI : MonoBehaviour
                         throw;
                     }
 
-                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino I 1"), SpawnPiezas[1].position, Quaternion.identity).gameObject;
+                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino I 1"), SpawnPiezas[1].position, Quaternion.identity);
                     CambiarPieza = false;
                     break;
 
@@ -119,7 +119,7 @@ public class UI : MonoBehaviour
                         throw;
                     }
 
-                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino O 1"), SpawnPiezas[2].position, Quaternion.identity).gameObject;
+                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino O 1"), SpawnPiezas[2].position, Quaternion.identity);
                     CambiarPieza = false;
                     break;
 
@@ -133,7 +133,7 @@ public class UI : MonoBehaviour
                         throw;
                     }
 
-                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino J 1"), SpawnPiezas[3].position, Quaternion.identity).gameObject;
+                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino J 1"), SpawnPiezas[3].position, Quaternion.identity);
                     CambiarPieza = false;
                     break;
 
@@ -147,7 +147,7 @@ public class UI : MonoBehaviour
                         throw;
                     }
 
-                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino L 1"), SpawnPiezas[4].position, Quaternion.identity).gameObject;
+                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino L 1"), SpawnPiezas[4].position, Quaternion.identity);
                     CambiarPieza = false;
                     break;
 
@@ -161,7 +161,7 @@ public class UI : MonoBehaviour
                         throw;
                     }
 
-                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino S 1"), SpawnPiezas[5].position, Quaternion.identity).gameObject;
+                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino S 1"), SpawnPiezas[5].position, Quaternion.identity);
                     CambiarPieza = false;
                     break;
 
@@ -175,7 +175,7 @@ public class UI : MonoBehaviour
                         throw;
                     }
 
-                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino Z 1"), SpawnPiezas[6].position, Quaternion.identity).gameObject;
+                    Pieza = Instantiate(Resources.Load<GameObject>("Tetromino Z 1"), SpawnPiezas[6].position, Quaternion.identity);
                     CambiarPieza = false;
                     break;
             }

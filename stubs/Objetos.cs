@@ -77,11 +77,6 @@ namespace UnityEngine
 
         public Transform transform { get; }
 
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
         /// <summary>
         /// A behaviour added to an object of the scene wakes at once; one added to a prefab does not.
         /// </summary>
