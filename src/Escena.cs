@@ -130,27 +130,27 @@ public static class Escena
     /// </summary>
     static void Dibujar()
     {
-        bool[,] ocupadas = new bool[17, 18];
+        bool[,] ocupadas = new bool[17, LogicaTetrominos.alto];
         foreach (GameObject raiz in Motor.Raices)
         {
             foreach (Transform bloque in raiz.transform)
             {
                 int x = Mathf.RoundToInt(bloque.position.x);
                 int y = Mathf.RoundToInt(bloque.position.y);
-                if (x >= 0 && x < 17 && y >= 0 && y < 18)
+                if (x >= 0 && x < 17 && y >= 0 && y < LogicaTetrominos.alto)
                 {
                     ocupadas[x, y] = true;
                 }
             }
         }
         StringBuilder pantalla = new StringBuilder();
-        for (int y = 17; y >= 0; y--)
+        for (int y = LogicaTetrominos.alto - 1; y >= 0; y--)
         {
             pantalla.Append('|');
             for (int x = 0; x < 17; x++)
             {
-                pantalla.Append(ocupadas[x, y] ? "[]" : x < 10 ? " ." : "  ");
-                pantalla.Append(x == 9 ? "|" : "");
+                pantalla.Append(ocupadas[x, y] ? "[]" : x < LogicaTetrominos.ancho ? " ." : "  ");
+                pantalla.Append(x == LogicaTetrominos.ancho - 1 ? "|" : "");
             }
             pantalla.AppendLine();
         }
